@@ -1,0 +1,9 @@
+/// <summary>
+/// アイテムデータ
+/// </summary>
+public class ItemData
+{
+    public int seq;
+    public int itemSeq;
+    public int num;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 記録データ
+/// </summary>
+public class RecData
+{
+    public int killEnemyNum;
+}
