@@ -36,4 +36,16 @@ public abstract class TownTest : IDisposable
     {
         EngineHost.RunUntilIdle(600);
     }
+
+    protected static void Open(string menuName)
+    {
+        GameObject.Find("Player").GetComponent<TownPlayer>().OpenMenu(menuName);
+        Settle();
+    }
+
+    protected static void Tap(string label)
+    {
+        Assert.True(Town.Tap(label), "no active button reads " + label);
+        Settle();
+    }
 }
