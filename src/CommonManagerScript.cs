@@ -1289,7 +1289,7 @@ public class CommonManagerScript : MonoBehaviour
 			WWW result = new WWW(string.Format ("http://api.example/php/inhale/{0}/update_event_layer.php", Instance.GetSqlVersion), form.data);
 			yield return result;
 			Debug.Log (result.text);
-			if (result.text.Length < 3 || (result.error == null && result.text.Substring(0, 3) != "ERR"))
+			if (result.error == null && (result.text.Length < 3 || result.text.Substring(0, 3) != "ERR"))
 			{
 				Debug.Log ("イベント階更新完了");
 				if(DataManagerScript.Instance.userData.escapeLayer >= DataManagerScript.Instance.userData.eventLayer)

@@ -210,6 +210,12 @@ public class DarkMenuControllerScript : MenuControllerScript {
                 button5.GetComponent<Step2ButtonScript>().idx = 5;
                 button5.transform.SetParent(contentObj.transform, false);
                 en[5] = 5000;
+
+                GameObject restoreButton = Instantiate(Resources.Load("Prefabs/Menu/Button/Wide4Step2Button") as GameObject);
+                restoreButton.transform.FindChild("NameText").gameObject.GetComponent<UnityEngine.UI.Text>().text = "購入の復元";
+                restoreButton.transform.FindChild("ParamText").gameObject.GetComponent<UnityEngine.UI.Text>().text = "購入済みの商品を復元";
+                restoreButton.GetComponent<Step2ButtonScript>().idx = 8;
+                restoreButton.transform.SetParent(contentObj.transform, false);
                 
                 decideButtonObj.transform.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = "購　入";
                 if (DataManagerScript.Instance.userData.adRemove != 0 && DataManagerScript.Instance.userData.expandChest != 0)
@@ -601,7 +607,7 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
         Debug.Log(result.text);
 
-        if (result.text.Length < 3 || (result.error == null && result.text.Substring(0, 3) != "ERR"))
+        if (result.error == null && (result.text.Length < 3 || result.text.Substring(0, 3) != "ERR"))
         {
             Debug.Log("購入完了");
 
@@ -661,7 +667,7 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
         Debug.Log(result.text);
 
-        if (result.text.Length < 3 || (result.error == null && result.text.Substring(0, 3) != "ERR"))
+        if (result.error == null && (result.text.Length < 3 || result.text.Substring(0, 3) != "ERR"))
         {
             Debug.Log("ガチャ完了");
 
@@ -711,7 +717,7 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
         Debug.Log(result.text);
 
-        if (result.text.Length < 3 || (result.error == null && result.text.Substring(0, 3) != "ERR"))
+        if (result.error == null && (result.text.Length < 3 || result.text.Substring(0, 3) != "ERR"))
         {
             Debug.Log("ガチャ完了");
 

@@ -19,8 +19,15 @@ namespace UnityEngine
         /// The active objects of the scene, in the order they were made.
         public static List<GameObject> Objects { get { return scene.Where(g => !g.destroyed && g.activeInHierarchy).ToList(); } }
 
-        /// Whether a coroutine, a delayed destroy or a scene load still waits.
-        public static bool Busy { get { return routines.Count > 0 || doomed.Count > 0 || sceneToLoad != null; } }
+        /// Whether a Start, a coroutine, a delayed destroy or a scene load still waits.
+        public static bool Busy
+        {
+            get
+            {
+                return routines.Count > 0 || doomed.Count > 0 || sceneToLoad != null
+                    || Objects.Any(g => g.components.OfType<MonoBehaviour>().Any(b => !b.started));
+            }
+        }
 
         /// Runs one frame: new Starts, Updates, coroutines, then the end of the frame.
         public static void RunFrame()
