@@ -289,7 +289,7 @@ public class CommonManagerScript : MonoBehaviour
 				sb.AppendFormat("\n" + string.Format(DataManagerScript.Instance.masterData.accUqAbility[accData.spAbility2 - 1].detail, accData.spValue2_1, accData.spValue2_2, accData.spValue2_3));
 				if(accData.spAbility3 > 0)
 				{
-					sb.AppendFormat("\n" + string.Format(DataManagerScript.Instance.masterData.weaponUqAbility[accData.spAbility3 - 1].detail, accData.spValue3_1, accData.spValue3_2, accData.spValue3_3));
+					sb.AppendFormat("\n" + string.Format(DataManagerScript.Instance.masterData.accUqAbility[accData.spAbility3 - 1].detail, accData.spValue3_1, accData.spValue3_2, accData.spValue3_3));
 				}
 			}
 		}
