@@ -48,6 +48,7 @@ public class BarMenuTests : TownTest
     public void FirstPlayKindSevenGoesToTheEventSceneInstead()
     {
         SaveManagerScript.Save("PrepareData", new PrepareScript.PrepareData { firstPlayKbn = 7 });
+        common.cmpNum = -1;
         Open("BarMenu");
         Tap("1層");
         Tap("はい");
@@ -57,6 +58,8 @@ public class BarMenuTests : TownTest
         Assert.Equal(10, common.eventMapNo);
         Assert.Contains("bgm: Event2", Town.Screen());
         Assert.False(common.battleFlg);
+        var saved = SaveManagerScript.Load<GetData>("GetData");
+        Assert.Equal(new[] { -1, -1, 0 }, new[] { saved.comIdx, saved.saveIdx, saved.comHp });
     }
 
     [Fact]

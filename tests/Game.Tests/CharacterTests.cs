@@ -76,6 +76,10 @@ public class CharacterTests : TownTest
         Assert.Equal(new Vector3(2, 0, 0), player.GetComponent<Rigidbody>().velocity);
 
         Assert.Equal(Color.white, Hit(enemy, 30).color);
+        Hit(enemy, 30, 2);
+        Assert.Equal(new Vector3(2, 2, 2), GameObject.Find("Hit_02(Clone)").transform.localScale);
+        Hit(enemy, 30, 3);
+        Assert.True(Spawned("ArcaneImpactNormal"));
         text = Hit(enemy, -45);
         Assert.Equal(new object[] { "45", Color.yellow, 30 }, new object[] { text.text, text.color, text.fontSize });
         Assert.Equal("ガード", Hit(player, -2).text);
