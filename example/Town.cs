@@ -1,6 +1,7 @@
 // The host's part: builds the town's objects, fills the game's data from a save file, then reads
 // `open <menu>`, `tap <label>` and `back` lines from standard input and prints the screen after each.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -76,10 +77,10 @@ public static class Town
         var save = JsonMapper.ToObject(File.ReadAllText(savePath));
         var data = DataManagerScript.Instance;
         data.userData = JsonMapper.ToObject<UserData>(save["userData"].ToJson());
-        data.soulData = JsonMapper.ToObject<System.Collections.Generic.List<SoulData>>(save["soulData"].ToJson());
-        data.weaponData = JsonMapper.ToObject<System.Collections.Generic.List<WeaponData>>(save["weaponData"].ToJson());
-        data.accData = JsonMapper.ToObject<System.Collections.Generic.List<AccData>>(save["accData"].ToJson());
-        data.itemData = JsonMapper.ToObject<System.Collections.Generic.List<ItemData>>(save["itemData"].ToJson());
+        data.soulData = JsonMapper.ToObject<List<SoulData>>(save["soulData"].ToJson());
+        data.weaponData = JsonMapper.ToObject<List<WeaponData>>(save["weaponData"].ToJson());
+        data.accData = JsonMapper.ToObject<List<AccData>>(save["accData"].ToJson());
+        data.itemData = JsonMapper.ToObject<List<ItemData>>(save["itemData"].ToJson());
         data.masterData = JsonMapper.ToObject<MasterData>(save["masterData"].ToJson());
         data.dungeonData = JsonMapper.ToObject<DungeonData>(save["dungeonData"].ToJson());
         foreach (string key in save["prefs"].Keys)

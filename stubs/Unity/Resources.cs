@@ -53,13 +53,13 @@ namespace UnityEngine
                     g.AddComponent(FindType(c.GetString()));
                 }
             }
-            if (Read(e, "text") != null)
+            if (e.TryGetProperty("text", out var text))
             {
-                g.GetComponent<UI.Text>().text = Read(e, "text");
+                g.GetComponent<UI.Text>().text = text.GetString();
             }
-            if (Read(e, "onClick") != null)
+            if (e.TryGetProperty("onClick", out var onClick))
             {
-                g.GetComponent<UI.Button>().persistentCall = Read(e, "onClick");
+                g.GetComponent<UI.Button>().persistentCall = onClick.GetString();
             }
             if (e.TryGetProperty("children", out var children))
             {
