@@ -17,6 +17,10 @@ public class TownPlayer : MonoBehaviour
     /// <param name="menuName">メニュー名</param>
     public void OpenMenu(string menuName)
     {
+        if (menuFlg)
+        {
+            return;
+        }
         GameObject menuObj = Instantiate(Resources.Load("Prefabs/Menu/" + menuName) as GameObject);
         menuObj.transform.SetParent(GameObject.Find("Canvas").transform.FindChild("MainPanel"), false);
         Instantiate(Resources.Load("Prefabs/Camera/ZoomCamera") as GameObject);

@@ -95,6 +95,9 @@ public class BarMenuTests : TownTest
     public void BackLeadsToTheFloorsAndThenClosesTheMenu()
     {
         Open("BarMenu");
+        Open("DarkMenu");
+        Assert.Single(GameObject.FindGameObjectsWithTag("Menu"));
+        Assert.DoesNotContain("ソウル石の購入", Town.Screen());
         Tap("2層");
         Tap("いいえ");
         Assert.Contains("どこに向かいたいのか", Town.Screen());
@@ -110,5 +113,8 @@ public class BarMenuTests : TownTest
         Assert.Null(GameObject.Find("ZoomCamera(Clone)"));
         Assert.False(GameObject.Find("Player").GetComponent<TownPlayer>().menuFlg);
         Assert.Contains("banner: shown", Town.Screen());
+
+        Open("DarkMenu");
+        Assert.Contains("ソウル石の購入", Town.Screen());
     }
 }
