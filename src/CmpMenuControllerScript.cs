@@ -19,6 +19,7 @@ public class CmpMenuControllerScript : MenuControllerScript
     {
         state = MenuState.step1;
 
+        CommonManagerScript.Instance.InitCompanion();
         GameObject menuObj = GameObject.FindGameObjectWithTag("Menu");
         menuObj.transform.FindChild("DetailText").GetComponent<Text>().text = CommonManagerScript.Instance.GetCompanionDetailText(DataManagerScript.Instance.comData[step1Idx]);
     }

@@ -87,9 +87,13 @@ public class CommonServiceTests : TownTest
         var cmpm = MakeMenu<CmpMenuControllerScript>();
         cmpm.step1Idx = 1;
         data.soulData.ForEach(s => s.updDate = string.Empty);
+        data.soulData[1].weaponSeq = 3;
         common.EquipItem(cmpm, 1);
         Settle();
+        Assert.Same(data.weaponData[2], data.comData[1].wepData);
+        Assert.Equal(new[] { 183, 60 }, new[] { data.comData[1].chrData.hp, data.comData[1].chrData.atk });
         Assert.Equal(common.GetCompanionDetailText(data.comData[1]), Detail());
+        Assert.Contains("攻撃: 60", Detail());
         Assert.NotEmpty(data.soulData[1].updDate);
     }
 
