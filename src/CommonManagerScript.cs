@@ -612,7 +612,7 @@ public class CommonManagerScript : MonoBehaviour
 		}
 		else
 		{
-			Debug.Log(result.text);
+			connectErrFunc(result.text);
 		}
 	}
 	public void EquipItemAfter(EQMenuControllerScript eqm)
@@ -657,7 +657,7 @@ public class CommonManagerScript : MonoBehaviour
 		}
 		else
 		{
-			Debug.Log(result.text);
+			connectErrFunc(result.text);
 		}
 	}
 	#endregion
@@ -1305,6 +1305,7 @@ public class CommonManagerScript : MonoBehaviour
 			}
 			else
 			{
+				DataManagerScript.Instance.userData.eventLayer--;
 				Instance.connectErrFunc(result.text);
 				yield break;
 			}
