@@ -115,7 +115,7 @@ public class BarMenuControllerScript : MenuControllerScript
             // highest floor first; with eventLayer 3 the order is 3, 2, 1 and nothing is built
             // when eventLayer is 0.
             GameObject tmpPrefab = (GameObject)Resources.Load("Prefabs/Menu/Button/NormalStep1Button");
-            GameObject tmpButton = Instantiate(tmpPrefab) as GameObject;
+            GameObject tmpButton = Instantiate(tmpPrefab);
             // The button index is 1-based (the layer number itself), and step2 receives it as
             // step1Idx.
             tmpButton.GetComponent<Step1ButtonScript>().idx = 1 + i;
@@ -205,7 +205,7 @@ public class BarMenuControllerScript : MenuControllerScript
         GameObject tmpPrefab1 = (GameObject)Resources.Load("Prefabs/Menu/Button/NormalStep2Button");
 
         //「いいえ」ボタンの作成
-        GameObject tmpButton1 = Instantiate(tmpPrefab1) as GameObject;
+        GameObject tmpButton1 = Instantiate(tmpPrefab1);
         tmpButton1.transform.FindChild("Text").gameObject.GetComponent<Text>().text = "いいえ";
         // The button idx indexes confirmType, so idx 0 must stay paired with no and idx 1 with yes
         // for step3 to read the choice correctly.
@@ -216,7 +216,7 @@ public class BarMenuControllerScript : MenuControllerScript
         GameObject tmpPrefab2 = (GameObject)Resources.Load("Prefabs/Menu/Button/NormalStep2Button");
 
         //「はい」ボタンの作成
-        GameObject tmpButton2 = Instantiate(tmpPrefab2) as GameObject;
+        GameObject tmpButton2 = Instantiate(tmpPrefab2);
         tmpButton2.transform.FindChild("Text").gameObject.GetComponent<Text>().text = "はい";
         tmpButton2.GetComponent<Step2ButtonScript>().idx = 1;
         confirmType[1] = ConfirmType.yes;

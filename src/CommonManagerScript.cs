@@ -1330,7 +1330,7 @@ public class CommonManagerScript : MonoBehaviour
 		switch(skillNum)
 		{
 		case 0:
-			GameObject skillEffect0 = Instantiate(Resources.Load("Prefabs/Effect/SlashObject") as GameObject) as GameObject;
+			GameObject skillEffect0 = Instantiate(Resources.Load("Prefabs/Effect/SlashObject") as GameObject);
 			skillEffect0.transform.SetParent(parentObject.transform);
 			skillEffect0.transform.position = new Vector3(parentObject.transform.position.x, parentObject.transform.position.y + 3, parentObject.transform.position.z);
 			skillEffect0.transform.rotation = parentObject.transform.rotation;
@@ -1356,7 +1356,7 @@ public class CommonManagerScript : MonoBehaviour
 			}
 			break;
 		case 5:
-			GameObject skillEffect5 = Instantiate(Resources.Load("Prefabs/Effect/SlashObject") as GameObject) as GameObject;
+			GameObject skillEffect5 = Instantiate(Resources.Load("Prefabs/Effect/SlashObject") as GameObject);
 			skillEffect5.transform.SetParent(parentObject.transform);
 			skillEffect5.transform.position = new Vector3(parentObject.transform.position.x, parentObject.transform.position.y + 3, parentObject.transform.position.z);
 			skillEffect5.transform.rotation = parentObject.transform.rotation;
@@ -1546,25 +1546,25 @@ public class CommonManagerScript : MonoBehaviour
 		if (tmpIdx < wepBorder)
 		{
 			drop = "Prefabs/Charge/LifeCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
-			var chara1 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara1 = Instantiate(Resources.Load(drop) as GameObject);
 			chara1.transform.position = targetObj.transform.position;
 			chara1.GetComponent<DropItemScript>().targetName = "CompanionParent";
 		}
 		else if(tmpIdx >= wepBorder && tmpIdx < wepBorder * 2)
 		{
 			drop = "Prefabs/Charge/ManaCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
-			var chara1 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara1 = Instantiate(Resources.Load(drop) as GameObject);
 			chara1.transform.position = targetObj.transform.position;
 			chara1.GetComponent<DropItemScript>().targetName = "CompanionParent";
 		}
 		else if(tmpIdx >= wepBorder * 2 && tmpIdx < wepBorder * 3)
 		{
 			drop = "Prefabs/Charge/WeaponCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 			
 			List<WeaponMaster> tmpData = DataManagerScript.Instance.masterData.weaponMaster.Where(w => w.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1577,7 +1577,7 @@ public class CommonManagerScript : MonoBehaviour
 		else if(tmpIdx >= wepBorder * 3 && tmpIdx < wepBorder * 4)
 		{
 			drop = "Prefabs/Charge/AccCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 			
 			List<AccMaster> tmpData = DataManagerScript.Instance.masterData.accMaster.Where(a => a.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1592,7 +1592,7 @@ public class CommonManagerScript : MonoBehaviour
 			if(UnityEngine.Random.Range (0, 100) < 30)
 			{
 				drop = "Prefabs/Charge/ItemCharge";
-				var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+				var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 				chara0.transform.position = targetObj.transform.position;
 
 				List<ItemMaster> tmpData = DataManagerScript.Instance.masterData.itemMaster.Where(itm => itm.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1606,7 +1606,7 @@ public class CommonManagerScript : MonoBehaviour
 			else
 			{
 				drop = "Prefabs/Charge/GoldCharge";
-				var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+				var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 				chara0.transform.position = targetObj.transform.position;
 			}
 		}
@@ -1625,7 +1625,7 @@ public class CommonManagerScript : MonoBehaviour
 		if(tmpIdx < wepBorder * 2)
 		{
 			drop = "Prefabs/Charge/WeaponCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = new Vector3(targetObj.transform.position.x - 5 + UnityEngine.Random.Range(0f, 10f), targetObj.transform.position.y, targetObj.transform.position.z - 5 + UnityEngine.Random.Range(0f, 10f));
 			
 			List<WeaponMaster> tmpData = DataManagerScript.Instance.masterData.weaponMaster.Where(w => w.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1638,7 +1638,7 @@ public class CommonManagerScript : MonoBehaviour
 		else if(tmpIdx >= wepBorder * 2 && tmpIdx < wepBorder * 4)
 		{
 			drop = "Prefabs/Charge/AccCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = new Vector3(targetObj.transform.position.x - 5 + UnityEngine.Random.Range(0f, 10f), targetObj.transform.position.y, targetObj.transform.position.z - 5 + UnityEngine.Random.Range(0f, 10f));
 
 			List<AccMaster> tmpData = DataManagerScript.Instance.masterData.accMaster.Where(a => a.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1653,7 +1653,7 @@ public class CommonManagerScript : MonoBehaviour
 			if(UnityEngine.Random.Range (0, 100) < 30)
 			{
 				drop = "Prefabs/Charge/ItemCharge";
-				var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+				var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 				chara0.transform.position = targetObj.transform.position;
 				
 				List<ItemMaster> tmpData = DataManagerScript.Instance.masterData.itemMaster.Where(itm => itm.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1667,7 +1667,7 @@ public class CommonManagerScript : MonoBehaviour
 			else
 			{
 				drop = "Prefabs/Charge/GoldCharge";
-				var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+				var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 				chara0.transform.position = targetObj.transform.position;
 			}
 		}
@@ -1681,7 +1681,7 @@ public class CommonManagerScript : MonoBehaviour
 		if (tmpIdx < 15)
 		{
 			drop = "Prefabs/Charge/WeaponCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 			
 			List<WeaponMaster> tmpData = DataManagerScript.Instance.masterData.weaponMaster.Where(w => w.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1694,7 +1694,7 @@ public class CommonManagerScript : MonoBehaviour
 		else if(tmpIdx >= 10 && tmpIdx < 30)
 		{
 			drop = "Prefabs/Charge/AccCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 			
 			List<AccMaster> tmpData = DataManagerScript.Instance.masterData.accMaster.Where(a => a.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1707,13 +1707,13 @@ public class CommonManagerScript : MonoBehaviour
 		else if(tmpIdx >= 30 && tmpIdx < 70)
 		{
 			drop = "Prefabs/Charge/GoldCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 		}
 		else if(tmpIdx >= 70)
 		{
 			drop = "Prefabs/Charge/ItemCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
 			
 			List<ItemMaster> tmpData = DataManagerScript.Instance.masterData.itemMaster.Where(itm => itm.fromFloor <= (DataManagerScript.Instance.userData.escapeLayer)
@@ -1732,18 +1732,18 @@ public class CommonManagerScript : MonoBehaviour
 		if (tmpIdx < 50)
 		{
 			drop = "Prefabs/Charge/LifeCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
-			var chara1 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara1 = Instantiate(Resources.Load(drop) as GameObject);
 			chara1.transform.position = targetObj.transform.position;
 			chara1.GetComponent<DropItemScript>().targetName = "CompanionParent";
 		}
 		else if(tmpIdx >= 50 && tmpIdx < 100)
 		{
 			drop = "Prefabs/Charge/ManaCharge";
-			var chara0 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara0 = Instantiate(Resources.Load(drop) as GameObject);
 			chara0.transform.position = targetObj.transform.position;
-			var chara1 = Instantiate(Resources.Load(drop) as GameObject) as GameObject;
+			var chara1 = Instantiate(Resources.Load(drop) as GameObject);
 			chara1.transform.position = targetObj.transform.position;
 			chara1.GetComponent<DropItemScript>().targetName = "CompanionParent";
 		}
@@ -1896,7 +1896,7 @@ public class CommonManagerScript : MonoBehaviour
 			if(DataManagerScript.Instance.userData.soulSeq != DataManagerScript.Instance.comData[i].soulData.seq)
 			{
 				GameObject compObj = Instantiate(Resources.Load("Prefabs/Character/TownCompanion") as GameObject);
-				compObj.transform.position = new Vector3((float)compX[DataManagerScript.Instance.comData[i].soulData.soulSeq - 1] * 4.8f - 168f, 0, (float)compY[DataManagerScript.Instance.comData[i].soulData.soulSeq - 1] * 4.8f + 168f);
+				compObj.transform.position = new Vector3(compX[DataManagerScript.Instance.comData[i].soulData.soulSeq - 1] * 4.8f - 168f, 0, compY[DataManagerScript.Instance.comData[i].soulData.soulSeq - 1] * 4.8f + 168f);
 				compObj.transform.rotation = Quaternion.Euler(0, angle[DataManagerScript.Instance.comData[i].soulData.soulSeq - 1], 0);
 				compObj.GetComponent<TownCompanion>().comIdx = i;
 			}

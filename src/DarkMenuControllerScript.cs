@@ -615,7 +615,7 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
             GameObject canvasObj = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
             GameObject resultObj = Instantiate(Resources.Load("Prefabs/UI/buyResultText") as GameObject);
-            resultObj.gameObject.GetComponent<TextFx.TextFxUGUI>().text = soulMaster[choiceIdx].name + "のソウルを購入しました！";
+            resultObj.GetComponent<TextFx.TextFxUGUI>().text = soulMaster[choiceIdx].name + "のソウルを購入しました！";
             resultObj.transform.localScale = new Vector3(1, 1, 1);
             RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false);
@@ -676,8 +676,8 @@ public class DarkMenuControllerScript : MenuControllerScript {
             GameObject canvasObj = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
             GameObject resultObj = Instantiate(Resources.Load("Prefabs/UI/GathaText") as GameObject);
 
-            resultObj.gameObject.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
-            resultObj.gameObject.GetComponent<GathaScript>().getName = itemMaster.name;
+            resultObj.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
+            resultObj.GetComponent<GathaScript>().getName = itemMaster.name;
             RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false); resultObj.transform.localScale = new Vector3(1, 1, 1);
 
@@ -728,8 +728,8 @@ public class DarkMenuControllerScript : MenuControllerScript {
             GameObject canvasObj = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
             GameObject resultObj = Instantiate(Resources.Load("Prefabs/UI/GathaText") as GameObject);
 
-            resultObj.gameObject.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
-            resultObj.gameObject.GetComponent<GathaScript>().getName = itemMaster.name;
+            resultObj.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
+            resultObj.GetComponent<GathaScript>().getName = itemMaster.name;
             RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false); resultObj.transform.localScale = new Vector3(1, 1, 1);
 
