@@ -244,9 +244,6 @@ public class BarMenuControllerScript : MenuControllerScript
         // scene change.
         step2Idx = idx;
 
-        //ゲームオブジェクトを取得
-        GameObject menuObj = GameObject.FindGameObjectWithTag("Menu");
-
         //確認タイプが「いいえ」の場合
         if (confirmType[idx] == ConfirmType.no)
         {

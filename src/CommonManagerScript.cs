@@ -1515,7 +1515,6 @@ public class CommonManagerScript : MonoBehaviour
 	/// </summary>
 	public void GetItem(ChrParameter chrParam, GameObject targetObj, int type = 0)
 	{
-		string drop = string.Empty;
 		int tmpIdx = UnityEngine.Random.Range (1, 10000);
 		if(DataManagerScript.Instance.recData.killEnemyNum < 999999999)
 		{

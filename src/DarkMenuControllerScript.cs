@@ -498,7 +498,6 @@ public class DarkMenuControllerScript : MenuControllerScript {
         step4Idx = idx;
 
 
-        GameObject menu = GameObject.FindGameObjectWithTag("Menu");
         if (confirmType[idx] == ConfirmType.no)
         {
             step2(step1Idx);
@@ -617,7 +616,6 @@ public class DarkMenuControllerScript : MenuControllerScript {
             GameObject resultObj = Instantiate(Resources.Load("Prefabs/UI/buyResultText") as GameObject);
             resultObj.GetComponent<TextFx.TextFxUGUI>().text = soulMaster[choiceIdx].name + "のソウルを購入しました！";
             resultObj.transform.localScale = new Vector3(1, 1, 1);
-            RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false);
 
             DataManagerScript.Instance.soulData = DataManagerScript.Instance.soulData.OrderBy(m => m.soulSeq).ToList();
@@ -678,7 +676,6 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
             resultObj.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
             resultObj.GetComponent<GathaScript>().getName = itemMaster.name;
-            RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false); resultObj.transform.localScale = new Vector3(1, 1, 1);
 
             
@@ -730,7 +727,6 @@ public class DarkMenuControllerScript : MenuControllerScript {
 
             resultObj.GetComponent<TextFx.TextFxUGUI>().text = string.Empty;
             resultObj.GetComponent<GathaScript>().getName = itemMaster.name;
-            RectTransform rect = resultObj.GetComponent<RectTransform>();
             resultObj.transform.SetParent(canvasObj.transform, false); resultObj.transform.localScale = new Vector3(1, 1, 1);
 
             DataManagerScript.Instance.userData.soul -= 80;
