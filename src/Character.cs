@@ -17,7 +17,7 @@ public class Character : MonoBehaviour
     /// </summary>
     protected bool deathFlg;
     /// <summary>
-    /// 除去防止フラグ
+    /// スーパーアーマーフラグ
     /// </summary>
     [NonSerialized]
     public bool superArmorFlg;
@@ -41,7 +41,7 @@ public class Character : MonoBehaviour
     [HideInInspector]
     public GameObject modelObject;
     /// <summary>
-    /// 主任オブジェクト
+    /// 子オブジェクト
     /// </summary>
     [HideInInspector]
     public GameObject childObject;

@@ -891,7 +891,7 @@ public class CommonManagerScript : MonoBehaviour
 	/// </summary>
 	public void SetAccData(int cnt, int accSeq, int rare, WWWForm form)
 	{
-		AccMaster accMaster = DataManagerScript.Instance.masterData.accMaster.Where(wm => wm.seq == accSeq).SingleOrDefault();
+		AccMaster accMaster = DataManagerScript.Instance.masterData.accMaster.Where(am => am.seq == accSeq).SingleOrDefault();
 		
 		int tmpHp = (int)(accMaster.hp + accMaster.hp * DataManagerScript.Instance.userData.escapeLayer * 0.005f + accMaster.hp * (rare - 1) * 0.1f);
 		int tmpSp = (int)(accMaster.sp + accMaster.sp * DataManagerScript.Instance.userData.escapeLayer * 0.005f + accMaster.sp * (rare - 1) * 0.1f);

@@ -748,16 +748,16 @@ public class DarkMenuControllerScript : MenuControllerScript {
     // 装身具のデータを作成する
     private void SetAccData(int type, int seq, WWWForm form)
     {
-        AccMaster accMasterList = DataManagerScript.Instance.masterData.itemMaster.Where(im => im.type == type && im.seq == seq).Join(DataManagerScript.Instance.masterData.accMaster, im => im.compSeq, am => am.seq, (im, am) => am).SingleOrDefault();
+        AccMaster accMaster = DataManagerScript.Instance.masterData.itemMaster.Where(im => im.type == type && im.seq == seq).Join(DataManagerScript.Instance.masterData.accMaster, im => im.compSeq, am => am.seq, (im, am) => am).SingleOrDefault();
 
         form.AddField("rare", 1);
-        form.AddField("name", accMasterList.name);
-        form.AddField("hp", (accMasterList.hp * 0.7f + accMasterList.hp * UnityEngine.Random.Range(0f, 0.6f)).ToString());
-        form.AddField("sp", (accMasterList.sp * 0.7f + accMasterList.sp * UnityEngine.Random.Range(0f, 0.6f)).ToString());
-        form.AddField("atk", (accMasterList.atk * 0.7f + accMasterList.atk * UnityEngine.Random.Range(0f, 0.6f)).ToString());
-        form.AddField("def", (accMasterList.def * 0.7f + accMasterList.def * UnityEngine.Random.Range(0f, 0.6f)).ToString());
-        form.AddField("acc", (accMasterList.acc * 0.7f + accMasterList.acc * UnityEngine.Random.Range(0f, 0.6f)).ToString());
-        form.AddField("eva", (accMasterList.eva * 0.7f + accMasterList.eva * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("name", accMaster.name);
+        form.AddField("hp", (accMaster.hp * 0.7f + accMaster.hp * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("sp", (accMaster.sp * 0.7f + accMaster.sp * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("atk", (accMaster.atk * 0.7f + accMaster.atk * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("def", (accMaster.def * 0.7f + accMaster.def * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("acc", (accMaster.acc * 0.7f + accMaster.acc * UnityEngine.Random.Range(0f, 0.6f)).ToString());
+        form.AddField("eva", (accMaster.eva * 0.7f + accMaster.eva * UnityEngine.Random.Range(0f, 0.6f)).ToString());
         form.AddField("spAbility1", 0);
         form.AddField("spValue1_1", 0);
         form.AddField("spValue1_2", 0);
@@ -771,7 +771,7 @@ public class DarkMenuControllerScript : MenuControllerScript {
         form.AddField("spValue3_2", 0);
         form.AddField("spValue3_3", 0);
         form.AddField("cost", 0);
-        form.AddField("gold", accMasterList.gold);
+        form.AddField("gold", accMaster.gold);
     }
 
     public enum MenuType
