@@ -150,7 +150,7 @@ public class BarMenuControllerScript : MenuControllerScript
 
         // Counts weapons whose seq matches some soul's weaponSeq, i.e. equipped weapons; a weapon
         // joined by two souls is counted twice.
-        var weaponData = DataManagerScript.Instance.weaponData
+        var weaponCount = DataManagerScript.Instance.weaponData
             .Join(DataManagerScript.Instance.soulData,
             wd => wd.seq,
             sd => sd.weaponSeq,
@@ -158,7 +158,7 @@ public class BarMenuControllerScript : MenuControllerScript
             .Count();
 
         //アクセサリ2をカウント
-        var accData = DataManagerScript.Instance.accData
+        var acc1Count = DataManagerScript.Instance.accData
             .Join(DataManagerScript.Instance.soulData,
             ad => ad.seq,
             sd => sd.acc1Seq,
@@ -166,7 +166,7 @@ public class BarMenuControllerScript : MenuControllerScript
             .Count();
 
         //アクセサリ3をカウント
-        var accData2 = DataManagerScript.Instance.accData
+        var acc2Count = DataManagerScript.Instance.accData
             .Join(DataManagerScript.Instance.soulData,
             ad => ad.seq,
             sd => sd.acc2Seq,
@@ -174,10 +174,10 @@ public class BarMenuControllerScript : MenuControllerScript
             .Count();
 
         //倉庫にある武器をカウント
-        cnt += DataManagerScript.Instance.weaponData.Count - weaponData;
+        cnt += DataManagerScript.Instance.weaponData.Count - weaponCount;
 
         //倉庫にあるアクセサリをカウント
-        cnt += DataManagerScript.Instance.accData.Count - accData - accData2;
+        cnt += DataManagerScript.Instance.accData.Count - acc1Count - acc2Count;
 
         //アクティブにしている武器を取得
         SoulData soulData = DataManagerScript.Instance.soulData.Where(m => m.seq == DataManagerScript.Instance.userData.soulSeq).SingleOrDefault();
